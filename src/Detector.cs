@@ -52,8 +52,7 @@ public class Detector : MonoBehaviour
     
     private void PlayBeep()
     {
-        // Random.value can return 1, which would index Beeps.Length and throw.
-        var beep = Beeps[Mathf.FloorToInt(Random.value * Beeps.Length)];
+        var beep = Beeps[Random.Range(0, Beeps.Length)];
         audio.PlayOneShot(beep);
     }
 }
